@@ -1,0 +1,38 @@
+/*
+ * Shows shield points as name-ordered child images, each set to a full or empty sprite. This class
+ * subscribes to no event, so UpdateShieldUI runs only when something outside it calls the method.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using System.Linq;
+
+public class ShieldSegmentController : MonoBehaviour{
+    [Header("Segment Sprites")]
+    [Tooltip("The sprite to use when a health segment is full.")]
+    public Sprite fullSegmentSprite;
+    [Tooltip("The sprite to use when a health segment is empty.")]
+    public Sprite emptySegmentSprite;
+
+    private List<Image> shieldSegments;
+
+    private void Awake(){
+        shieldSegments = new List<Image>();
+        var images = GetComponentsInChildren<Image>();
+        // Leaves out this object's own Image so that only child segments are counted.
+        shieldSegments = images.Where(img => img.gameObject != gameObject).OrderBy(img => img.name).ToList();
+    }
+    
+    public void UpdateShieldUI(int currentCharge){
+        // Negative values show all segments empty. For example, 1 with 4 segments fills only index
+        // 0.
+        currentCharge = Mathf.Max(0, currentCharge);
+        for (int i = 0; i < shieldSegments.Count; i++){
+            if (i < currentCharge){
+                shieldSegments[i].sprite = fullSegmentSprite;
+                continue;
+            }
+            shieldSegments[i].sprite = emptySegmentSprite;
+        }
+    }
+}
