@@ -1,6 +1,6 @@
 /*
  * Switches main-menu panels so only one of the title, options and controls screens is active at a
- * time. Opening options hides only the title screen.
+ * time.
  */
 using UnityEngine;
 
@@ -13,6 +13,7 @@ public class MenuUIScreenController : MonoBehaviour{
     public void OpenOptionsScreen(){
         optionsScreen.SetActive(true);
         mainScreen.SetActive(false);
+        controlsScreen.SetActive(false);
     }
 
     public void OpenTitleScreen(){

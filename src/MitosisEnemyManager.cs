@@ -24,6 +24,7 @@ public class MitosisEnemyManager : MonoBehaviour
         else
         {
             Instance = this;
+            ResetState();
         }
 
         GameObject playerObject = GameObject.FindGameObjectWithTag(playerTag);

@@ -1,6 +1,6 @@
 /*
- * Shows shield points as name-ordered child images, each set to a full or empty sprite. This class
- * subscribes to no event, so UpdateShieldUI runs only when something outside it calls the method.
+ * Shows shield points as name-ordered child images, each set to a full or empty sprite whenever
+ * Player raises its shield-changed event.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,6 +23,18 @@ public class ShieldSegmentController : MonoBehaviour{
         shieldSegments = images.Where(img => img.gameObject != gameObject).OrderBy(img => img.name).ToList();
     }
     
+    private void OnEnable(){
+        Player.OnShieldChanged += HandleShieldChanged;
+    }
+
+    private void OnDisable(){
+        Player.OnShieldChanged -= HandleShieldChanged;
+    }
+
+    private void HandleShieldChanged(int currentShield, int maxShield){
+        UpdateShieldUI(currentShield);
+    }
+
     public void UpdateShieldUI(int currentCharge){
         // Negative values show all segments empty. For example, 1 with 4 segments fills only index
         // 0.

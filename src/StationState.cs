@@ -1,0 +1,10 @@
+/*
+ * The four states of a charging station.
+ */
+public enum StationState
+{
+    Idle,
+    InRange,
+    Charging,
+    Cooldown
+}
