@@ -45,7 +45,7 @@ public class EnemyMovement : MonoBehaviour
     {
         if (target != null)
         {
-            if (enemy.currentState == EnemyState.None)
+            if (enemy.currentState == EnemyState.None || enemy.currentState == EnemyState.Idle)
             {
                 enemy.currentState = defaultState;
             }

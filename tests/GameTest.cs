@@ -55,6 +55,8 @@ public abstract class GameTest : IDisposable
 
     protected static T[] Active<T>() => Engine.Roots.SelectMany(root => root.GetComponentsInChildren<T>()).ToArray();
 
+    protected static bool Playing(string clip) => Active<AudioSource>().Any(a => a.isPlaying && a.clip.name == clip);
+
     protected static void Near(float expected, float actual, float tolerance = 0.01f)
         => Assert.True(Math.Abs(expected - actual) <= tolerance, $"expected {expected}, got {actual}");
 }
