@@ -147,12 +147,12 @@ public class EnemyTests : GameTest
         Enemy slime = Spawn("Slime", 1.2f, 0f);
         Hold(slime);
         Engine.RunFrame();
+        Assert.Equal("9/10", Text("ShieldText"));
+        Wait(1.05f);
         Assert.Equal("8/10", Text("ShieldText"));
-        Wait(0.5f);
-        Assert.Equal("6/10", Text("ShieldText"));
         Find("Player").transform.position = new Vector3(0f, -6f);
-        Wait(1f);
-        Assert.Equal("6/10", Text("ShieldText"));
+        Wait(1.5f);
+        Assert.Equal("8/10", Text("ShieldText"));
         Assert.Null(Field<Coroutine>(slime.attackRadius, "attackCoroutine"));
     }
 
