@@ -187,6 +187,20 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
+    public void DamageZoneStopsHurtingWhatLeavesIt()
+    {
+        StartLevel("EnemyWaveSpawner", "EnemySpawner");
+        Enemy spitter = Spawn("Spitter", 8f, 8f);
+        PoolableObject zone = ((RangedAttackRadius)spitter.attackRadius).DamageZonePool.GetObject();
+        zone.transform.position = new Vector3(0.5f, 0f);
+        Wait(1.05f);
+        Assert.Equal("9/10", Text("ShieldText"));
+        Find("Player").transform.position = new Vector3(0f, -5f);
+        Wait(1f);
+        Assert.Equal("9/10", Text("ShieldText"));
+    }
+
+    [Fact]
     public void J26_BulletsHurtDamageablesBounceOffOtherThingsAndStopAtNoBounceTags()
     {
         StartLevel("EnemyWaveSpawner", "EnemySpawner");

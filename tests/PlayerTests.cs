@@ -117,6 +117,19 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void ChargingStationKeepsItsPromptHiddenForAFullShield()
+    {
+        StartLevel("EnemyWaveSpawner", "EnemySpawner");
+        Engine.RunFrame();
+        Find("Player").transform.position = new Vector3(-5f, 0f);
+        Engine.RunFrame();
+        Input.Press(KeyCode.E);
+        Engine.RunFrame();
+        Assert.Null(Find("ChargePrompt"));
+        Assert.Equal("SetIdle", Get<Animator>("ChargingStation").lastTrigger);
+    }
+
+    [Fact]
     public void J16_WeaponAimsFiresCountsAmmoAndReloads()
     {
         StartLevel("EnemyWaveSpawner");

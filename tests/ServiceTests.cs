@@ -99,6 +99,11 @@ public class ServiceTests : GameTest
         Engine.RunFrame();
         Near(1.1f, bullet.transform.position.x);
         Assert.Equal(50, Find("PlayerBullet Pool").transform.childCount);
+
+        BulletManager.RequestBullet(null, Vector3.zero, Quaternion.identity, Vector2.zero);
+        Assert.True(Logged("Warning: BulletManager: Received a request with a null prefab."));
+        BulletManager.RequestBullet(new GameObject("Rock"), Vector3.zero, Quaternion.identity, Vector2.zero);
+        Assert.True(Logged("Error: BulletManager: Prefab 'Rock' is missing a PoolableObject component."));
     }
 
     [Fact]
