@@ -71,7 +71,12 @@ public static class Program
 
     private static void Show()
     {
-        Console.WriteLine($"[{SceneManager.GetActiveScene().name}] time {Time.time:F2}s, time scale {Time.timeScale}");
+        string mixer = "";
+        foreach (string parameter in new[] { "masterVolume", "musicVolume", "uiSfxVolume", "sfxVolume" })
+        {
+            if (Scenes.Mixer.GetFloat(parameter, out float decibels)) mixer += $", {parameter} {decibels:F1} dB";
+        }
+        Console.WriteLine($"[{SceneManager.GetActiveScene().name}] time {Time.time:F2}s, time scale {Time.timeScale}{mixer}");
         foreach (GameObject root in Engine.Roots) Show(root, 0);
     }
 
@@ -89,6 +94,7 @@ public static class Program
                 Slider s => $" value {s.value:F2}",
                 RawImage r => $" uv {r.uvRect.position}",
                 AudioSource a => (a.isPlaying ? $" plays {a.clip.name}" : "") + (a.lastOneShot != null ? $" one-shot {a.lastOneShot.name}" : ""),
+                Enemy e => $" {e.currentState}, health {e.health}",
                 ParticleSystem ps when ps.isPlaying => " particles playing",
                 Animator an when an.lastTrigger != null => $" {an.lastTrigger}",
                 _ => ""

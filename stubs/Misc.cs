@@ -113,7 +113,7 @@ namespace UnityEngine
 
     public class Sprite : Object { }
 
-    public enum CursorMode { Auto, ForceSoftware }
+    public enum CursorMode { Auto }
 
     public static class Cursor
     {
