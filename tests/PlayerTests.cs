@@ -139,7 +139,7 @@ public class PlayerTests : GameTest
         Transform weapon = Find("Weapon").transform;
         Near(180f, weapon.eulerAngles.z);
         Assert.Equal(-1f, weapon.localScale.y);
-        Assert.Equal(new Vector3(-1.5f, 0f), weapon.position);
+        Assert.Equal(new Vector3(-0.5f, 0f), weapon.position);
         Assert.Equal("29/30", Text("AmmoText"));
         Near(-15f, Get<Rigidbody2D>("PlayerBullet(Clone)").linearVelocity.x);
         Assert.Equal("ShootLaser", Get<AudioSource>("PooledAudioSource(Clone)").clip.name);
