@@ -22,7 +22,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !Dead(o);
         public override bool Equals(object o) => o is null ? destroyed : ReferenceEquals(this, o);
         public override int GetHashCode() => id;
-        public override string ToString() => name;
 
         public static void Destroy(Object o)
         {
@@ -106,8 +105,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -117,7 +114,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf { get => activeSelf_; internal set => activeSelf_ = value; }
         public bool activeInHierarchy => !destroyed && activeSelf_ && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string t) => tag == t;
