@@ -12,7 +12,7 @@ namespace UnityEngine
     public static class Engine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
-        internal static readonly List<Object> pendingDestroy = new List<Object>();
+        internal static readonly List<GameObject> pendingDestroy = new List<GameObject>();
         internal static readonly List<Coroutine> routines = new List<Coroutine>();
         internal static bool holding;
         internal static int version;
@@ -85,29 +85,18 @@ namespace UnityEngine
         {
             while (pendingDestroy.Count > 0)
             {
-                Object o = pendingDestroy[0];
+                GameObject go = pendingDestroy[0];
                 pendingDestroy.RemoveAt(0);
-                DestroyNow(o);
+                DestroyNow(go);
             }
         }
 
-        internal static void DestroyNow(Object o)
+        internal static void DestroyNow(GameObject go)
         {
-            if (o.destroyed) return;
-            if (o is GameObject go)
-            {
-                Disable(go);
-                DestroyTree(go);
-                go.transform.parentT?.children.Remove(go.transform);
-            }
-            else if (o is Component c)
-            {
-                if (c is Behaviour b) Sleep(b);
-                if (c.awoken) Send(c, "OnDestroy");
-                c.destroyed = true;
-                c.go.components.Remove(c);
-            }
-            else o.destroyed = true;
+            if (go.destroyed) return;
+            Disable(go);
+            DestroyTree(go);
+            go.transform.parentT?.children.Remove(go.transform);
         }
 
         private static void DestroyTree(GameObject go)

@@ -23,9 +23,10 @@ namespace UnityEngine
         public override bool Equals(object o) => o is null ? destroyed : ReferenceEquals(this, o);
         public override int GetHashCode() => id;
 
+        // The game destroys whole game objects only.
         public static void Destroy(Object o)
         {
-            if (!Dead(o)) Engine.pendingDestroy.Add(o);
+            if (!Dead(o) && o is GameObject go) Engine.pendingDestroy.Add(go);
         }
 
         public static void DontDestroyOnLoad(Object o)
