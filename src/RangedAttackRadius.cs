@@ -131,6 +131,7 @@ public class RangedAttackRadius : AttackRadius
         {
             // Scenario for when the attack coroutine has finished and the player is no longer in sight, we make sure that the enemy will resume movement.
             agent.enabled = true;
+            agent.isStopped = false;
         }
     }
 }

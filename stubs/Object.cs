@@ -1,5 +1,5 @@
 // Engine stand-in, not the engine: objects, game objects, components and cloning, written from
-// the game's scripts and ../shared/engine.md so that they run here.
+// the game's scripts so that they run here.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -184,6 +184,15 @@ public class EnemyTests : GameTest
         Assert.True(unused.gameObject.activeSelf);
         Wait(0.2f);
         Assert.False(unused.gameObject.activeSelf);
+
+        Enemy stopped = Spawn("Spitter", 4f, 0f);
+        stopped.movement.SetTarget(Find("Player"));
+        Wait(1.55f);
+        Assert.True(stopped.agent.isStopped);
+        Find("Player").transform.position = new Vector3(-10f, 0f);
+        Wait(0.5f);
+        Assert.False(stopped.agent.isStopped);
+        Assert.True(stopped.transform.position.x < 3f);
     }
 
     [Fact]
