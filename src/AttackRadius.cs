@@ -79,6 +79,7 @@ public class AttackRadius : MonoBehaviour
 
             damageables.RemoveAll(DisabledDamageables);
         }        
+        attackCoroutine = null;
     }
 
 

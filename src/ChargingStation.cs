@@ -158,6 +158,7 @@ public class ChargingStation : MonoBehaviour
         else if (playerInRange != null && currentState == StationState.Idle)
         {
             SetState(StationState.InRange);
+            interactionText.SetActive(true);
         }
     }
     
@@ -170,6 +171,7 @@ public class ChargingStation : MonoBehaviour
         if (playerInRange != null && !playerInRange.HasMaxShield())
         {
             SetState(StationState.InRange);
+            interactionText.SetActive(true);
         }
         else
         {

@@ -129,7 +129,7 @@ public class EnemyWaveSpawner : MonoBehaviour
             }
             else
             {
-                StartCoroutine(SpawnEnemiesWithDelay(currentWave));
+                yield return StartCoroutine(SpawnEnemiesWithDelay(currentWave));
             }
 
             // --- Wait until all enemies in the current wave are defeated ---

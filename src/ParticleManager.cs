@@ -31,10 +31,11 @@ public class ParticleManager : MonoBehaviour
 
     private void Awake()
     {
-        // A duplicate manager destroys its own object; the first stays Instance, survives scene
-        // loads and alone creates the dictionary.
+        // A duplicate manager disables itself, so it never handles a request, and destroys its own
+        // object; the first stays Instance, survives scene loads and alone creates the dictionary.
         if (Instance != null && Instance != this)
         {
+            enabled = false;
             Destroy(gameObject);
         }
         else

@@ -34,6 +34,7 @@ public class RangedAttackRadius : AttackRadius
         WaitForSeconds wait = new WaitForSeconds(attackDelay);
         while (damageables.Count > 0)
         {
+            targetDamageable = null;
             for (int i = 0; i < damageables.Count; i++)
             {
                 // Check for line of sight before targeting a damageable

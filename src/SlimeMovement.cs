@@ -24,7 +24,9 @@ public class SlimeMovement : EnemyMovement
             if (isSpinning)
             {
                 isSpinning = false;
+                agent.speed = originalSpeed;
                 animator.SetTrigger("StopSpin");
+                animator.SetBool("Spinning", false);
                 agent.ResetPath();
             }
             return;

@@ -220,10 +220,11 @@ namespace UnityEngine
         internal bool done;
         private float resumeAt;
         private int steppedFrame = -1;
+        private Coroutine waitingFor;
 
         internal void Step()
         {
-            if (Time.time < resumeAt || steppedFrame == Time.frameCount) return;
+            if (Time.time < resumeAt || steppedFrame == Time.frameCount || (waitingFor != null && !waitingFor.done)) return;
             steppedFrame = Time.frameCount;
             try
             {
@@ -240,6 +241,7 @@ namespace UnityEngine
                 return;
             }
             resumeAt = routine.Current is WaitForSeconds w ? Time.time + w.seconds : 0f;
+            waitingFor = routine.Current as Coroutine;
         }
     }
 

@@ -193,6 +193,15 @@ public class EnemyTests : GameTest
         Wait(0.5f);
         Assert.False(stopped.agent.isStopped);
         Assert.True(stopped.transform.position.x < 3f);
+
+        stopped.gameObject.SetActive(false);
+        Enemy hidden = Spawn("Spitter", -6f, 0f);
+        hidden.movement.SetTarget(Find("Player"));
+        Wait(1.55f);
+        Assert.True(Playing("SlimeSpitting"));
+        Find("Rock").transform.position = (hidden.transform.position + Find("Player").transform.position) / 2f;
+        Wait(1.55f);
+        Assert.False(Playing("SlimeSpitting"));
     }
 
     [Fact]
@@ -274,10 +283,13 @@ public class EnemyTests : GameTest
         Assert.Equal("Wave 2", Text("WaveText"));
         Wait(3.1f);
         Assert.Single(Active<Enemy>());
-        Wait(1f);
-        Assert.Equal(3, Active<Enemy>().Length);
         foreach (Enemy e in Active<Enemy>()) e.TakeDamage(100);
         Wait(0.1f);
+        Assert.Equal("Wave 2", Text("WaveText"));
+        Wait(1f);
+        Assert.Equal(2, Active<Enemy>().Length);
+        foreach (Enemy e in Active<Enemy>()) e.TakeDamage(100);
+        Wait(0.4f);
         Assert.Equal(3, Active<Enemy>().Length);
         foreach (Enemy e in Active<Enemy>()) e.TakeDamage(100);
         Wait(0.1f);
