@@ -35,12 +35,12 @@ public class ShieldSegmentController : MonoBehaviour{
         UpdateShieldUI(currentShield);
     }
 
-    public void UpdateShieldUI(int currentCharge){
+    public void UpdateShieldUI(int currentShield){
         // Negative values show all segments empty. For example, 1 with 4 segments fills only index
         // 0.
-        currentCharge = Mathf.Max(0, currentCharge);
+        currentShield = Mathf.Max(0, currentShield);
         for (int i = 0; i < shieldSegments.Count; i++){
-            if (i < currentCharge){
+            if (i < currentShield){
                 shieldSegments[i].sprite = fullSegmentSprite;
                 continue;
             }

@@ -37,16 +37,16 @@ public class SlimeMovement : EnemyMovement
             animator.SetBool("Sleeping", false);
         }
         
-        float distanceFromEnemy = Vector2.Distance(transform.position, target.transform.position);
+        float distanceToTarget = Vector2.Distance(transform.position, target.transform.position);
 
-        if (distanceFromEnemy <= spinStartDistance && !isSpinning)
+        if (distanceToTarget <= spinStartDistance && !isSpinning)
         {
             isSpinning = true;
             agent.speed *= moveSpeed;
             animator.SetTrigger("StartSpin");
             animator.SetBool("Spinning", true);
         } 
-        else if (distanceFromEnemy > spinStartDistance && isSpinning)
+        else if (distanceToTarget > spinStartDistance && isSpinning)
         {
             isSpinning = false;
             agent.speed = originalSpeed;
