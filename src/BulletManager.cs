@@ -105,8 +105,7 @@ public class BulletManager : MonoBehaviour
     private void HandlePoolDestruction(ObjectPool destroyedPool)
     {
         // Find the bullet prefab key associated with the destroyed pool instance.
-        var poolEntry = _bulletPools.FirstOrDefault(kvp => kvp.Value == destroyedPool);
-        GameObject prefabKey = poolEntry.Key;
+        GameObject prefabKey = _bulletPools.FirstOrDefault(kvp => kvp.Value == destroyedPool).Key;
         
         if (prefabKey != null)
         {

@@ -18,7 +18,6 @@ public class DodgeSegmentController : MonoBehaviour{
     private List<Image> chargeSegments;
 
     private void Awake(){
-        chargeSegments = new List<Image>();
         var images = GetComponentsInChildren<Image>();
         // Leaves out this object's own Image and sorts the rest by name as strings, so segment
         // order follows child names rather than hierarchy order.

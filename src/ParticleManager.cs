@@ -121,10 +121,9 @@ public class ParticleManager : MonoBehaviour
     private void HandlePoolDestruction(ObjectPool destroyedPool)
     {
         // Find the prefab key associated with the destroyed pool.
-        GameObject keyToRemove = null;
         // Linear search over the values; with no match, FirstOrDefault yields a default pair whose
         // Key is null, which the check below treats as not tracked.
-        keyToRemove = pooledParticles.FirstOrDefault(kvp => kvp.Value == destroyedPool).Key;
+        GameObject keyToRemove = pooledParticles.FirstOrDefault(kvp => kvp.Value == destroyedPool).Key;
 
         // If we found a match, remove it from our dictionary.
         if (keyToRemove != null)

@@ -17,7 +17,6 @@ public class ShieldSegmentController : MonoBehaviour{
     private List<Image> shieldSegments;
 
     private void Awake(){
-        shieldSegments = new List<Image>();
         var images = GetComponentsInChildren<Image>();
         // Leaves out this object's own Image so that only child segments are counted.
         shieldSegments = images.Where(img => img.gameObject != gameObject).OrderBy(img => img.name).ToList();
