@@ -9,17 +9,11 @@ using UnityEngine;
 
 public class ObjectPool
 {
-    private readonly PoolableObject prefab;
     private readonly List<PoolableObject> availableObjects = new List<PoolableObject>();
-
-    private ObjectPool(PoolableObject prefab)
-    {
-        this.prefab = prefab;
-    }
 
     public static ObjectPool CreateInstance(PoolableObject prefab, int size, bool persist)
     {
-        ObjectPool pool = new ObjectPool(prefab);
+        ObjectPool pool = new ObjectPool();
         GameObject container = new GameObject(prefab.name + " Pool");
         container.AddComponent<PoolDestructionNotifier>().Initialize(pool);
         if (persist)
